@@ -1,0 +1,11 @@
+using System;
+
+namespace Xtractor.Utils
+{
+    class InvalidConfiguration : Exception
+    {
+        public InvalidConfiguration(string message) : base(message)
+        {
+        }
+    }
+}

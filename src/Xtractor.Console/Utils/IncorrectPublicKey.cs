@@ -1,0 +1,11 @@
+using System;
+
+namespace Xtractor.Utils
+{
+    class IncorrectPublicKey : Exception
+    {
+        public IncorrectPublicKey(string message) : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Xtractor.Utils
+{
+    class InvalidActiveDirectoryObject : Exception
+    {
+        public InvalidActiveDirectoryObject(string message) : base(message)
+        {
+        }
+    }
+}

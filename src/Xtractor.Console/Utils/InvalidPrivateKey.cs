@@ -1,0 +1,11 @@
+using System;
+
+namespace Xtractor.Utils
+{
+    class InvalidPrivateKey : Exception
+    {
+        public InvalidPrivateKey(string message) : base(message)
+        {
+        }
+    }
+}

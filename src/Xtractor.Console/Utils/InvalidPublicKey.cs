@@ -1,0 +1,11 @@
+using System;
+
+namespace Xtractor.Utils
+{
+    class InvalidPublicKey : Exception
+    {
+        public InvalidPublicKey(string message) : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Xtractor.Utils
+{
+    class OrganizationDeactivated : Exception
+    {
+        public OrganizationDeactivated(string message) : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Xtractor.Utils
+{
+    class OrganizationNotFound : Exception
+    {
+        public OrganizationNotFound(string message) : base(message)
+        {
+        }
+    }
+}
