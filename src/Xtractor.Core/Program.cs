@@ -199,9 +199,9 @@ ____  ___ __                        __
                 {
                     loadAutoSyncCommand.Description = "Loads Auto Synchronization Service.";
                     loadAutoSyncCommand.HelpOption("-h|--help");
-                    string configFilePath = fileOption.Value() ?? "xtractor.config";
                     loadAutoSyncCommand.OnExecute(() =>
                     {
+                        string configFilePath = fileOption.Value() ?? "xtractor.config";
                         Xtractor.AutoSync.XtractorAutoSync xtractorAutoSync = new XtractorAutoSync(configFilePath);
                         xtractorAutoSync.AutoSyncInstaller(true);
                     });
@@ -211,10 +211,10 @@ ____  ___ __                        __
                 {
                     unloadAutoSyncCommand.Description = "Unloads Auto Synchronization Service.";
                     unloadAutoSyncCommand.HelpOption("-h|--help");
-                    string configFilePath = fileOption.Value() ?? "xtractor.config";
                     
                     unloadAutoSyncCommand.OnExecute(() =>
                     {
+                        string configFilePath = fileOption.Value() ?? "xtractor.config";
                         Xtractor.AutoSync.XtractorAutoSync xtractorAutoSync = new XtractorAutoSync(configFilePath);
                         xtractorAutoSync.AutoSyncInstaller(false);
                     });
@@ -224,9 +224,9 @@ ____  ___ __                        __
                 {
                     startAutoSyncCommand.Description = "Starts Auto Synchronization Service.";
                     startAutoSyncCommand.HelpOption("-h|--help");
-                    string configFilePath = fileOption.Value() ?? "xtractor.config";
                     startAutoSyncCommand.OnExecute(() =>
                     {
+                        string configFilePath = fileOption.Value() ?? "xtractor.config";
                         Xtractor.AutoSync.XtractorAutoSync xtractorAutoSync = new XtractorAutoSync(configFilePath);
                         xtractorAutoSync.AutoSyncService(true);
                     });
@@ -236,9 +236,9 @@ ____  ___ __                        __
                 {
                     stopAutoSyncCommand.Description = "Stops Auto Synchronization Service.";
                     stopAutoSyncCommand.HelpOption("-h|--help");
-                    string configFilePath = fileOption.Value() ?? "xtractor.config";
                     stopAutoSyncCommand.OnExecute(() =>
                     {
+                        string configFilePath = fileOption.Value() ?? "xtractor.config";
                         Xtractor.AutoSync.XtractorAutoSync xtractorAutoSync = new XtractorAutoSync(configFilePath);
                         xtractorAutoSync.AutoSyncService(false);
                     });
@@ -269,8 +269,8 @@ ____  ___ __                        __
             }
             catch (InvalidConfiguration ce)
             {
-                _xtractorLogMessage.ErrorLog(ErrorMessage.InvalidAuthorizationAttributes, ce.Message);
-                _generateConsoleMessage.ErrorOutputMessage(ErrorMessage.InvalidPublicKey,ce.Message);
+                _xtractorLogMessage.ErrorLog(ErrorMessage.InvalidConfiguration, ce.Message);
+                _generateConsoleMessage.ErrorOutputMessage(ErrorMessage.InvalidConfiguration,ce.Message);
             }
             catch (DirectoryServicesReferralError de)
             {

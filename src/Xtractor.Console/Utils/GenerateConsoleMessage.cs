@@ -5,7 +5,7 @@ namespace Xtractor.Utils
 {
     class GenerateConsoleMessage
     {
-        internal void SuccessOutputMessage(SuccessMessage successMessage, string message)
+        internal void SuccessOutputMessage(SuccessMessage successMessage, string message = null)
         {
             string errorMessage;
             switch (successMessage)
@@ -75,7 +75,7 @@ namespace Xtractor.Utils
             Console.WriteLine(message == null ? $"{errorMessage}" : $"{errorMessage} | {message}");
             Console.ResetColor();
         }
-        internal void DebugOutputMessage(DebugMessage debugMessage, string message)
+        internal void DebugOutputMessage(DebugMessage debugMessage, string message = null)
         {
             string errorMessage;
             switch (debugMessage)
@@ -145,7 +145,7 @@ namespace Xtractor.Utils
             Console.WriteLine(message == null ? $"{errorMessage}" : $"{errorMessage} | {message}");
             Console.ResetColor();
         }
-        internal void ErrorOutputMessage(ErrorMessage errorMessage, string message)
+        internal void ErrorOutputMessage(ErrorMessage errorMessage, string message = null)
         {
             string generatedErrorMessage;
             switch (errorMessage)
@@ -208,7 +208,7 @@ namespace Xtractor.Utils
             Console.WriteLine(message == null ? $"{generatedErrorMessage}" : $"{generatedErrorMessage} | {message}");
             Console.ResetColor();
         }
-        internal void FailureOutputMessage(FailureMessage failureMessage, string message)
+        internal void FailureOutputMessage(FailureMessage failureMessage, string message = null)
         {
             string errorMessage;
             switch (failureMessage)

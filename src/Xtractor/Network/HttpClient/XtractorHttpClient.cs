@@ -229,7 +229,7 @@ namespace Xtractor.Network.HttpClient
                         throw new IncorrectPublicKey($"Public Key Location: {publicKeyPath}");
                 }
             }
-            else if (httpResponseMessage.StatusCode == HttpStatusCode.UnprocessableEntity)
+            else if (httpResponseMessage.StatusCode == (HttpStatusCode) 422)
             {
                 throw new PublicKeyAlreadyExist($"Public Key Location: {publicKeyPath}");
             }
@@ -316,13 +316,13 @@ namespace Xtractor.Network.HttpClient
                         JsonSerializer.Deserialize<HttpSuccessResponse<EmployeeStatusData>>(readahead);
                     _xtractorLogMessage.SuccessLog(
                         httpSuccessResponse.Data.IsActive
-                            ? SuccessMessage.EmployeeActive
-                            : SuccessMessage.EmployeeInactive,
+                            ? SuccessMessage.StatusActiveEmployee
+                            : SuccessMessage.StatusInactiveEmployee,
                         $"Corporate Email: {corporateEmail} , VELDEZO Profile : {httpSuccessResponse.Data.OsmStatus}");
                     _generateConsoleMessage.SuccessOutputMessage(
                         httpSuccessResponse.Data.IsActive
-                            ? SuccessMessage.EmployeeActive
-                            : SuccessMessage.EmployeeInactive,
+                            ? SuccessMessage.StatusActiveEmployee
+                            : SuccessMessage.StatusInactiveEmployee,
                         $"Corporate Email: {corporateEmail} , VELDEZO Profile : {httpSuccessResponse.Data.OsmStatus}");
                 }
             }

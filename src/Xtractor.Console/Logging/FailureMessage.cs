@@ -1,0 +1,12 @@
+namespace Xtractor.Logging
+{
+    internal enum FailureMessage
+    {
+        EmployeeIdNotFound,
+        EmployeeAlreadyExists,
+        EmployeeAttributesNotFound,
+        EmployeeAlreadyActivated,
+        EmployeeFoundDeactivated,
+        InvalidEmployeeSignature
+    }
+}
