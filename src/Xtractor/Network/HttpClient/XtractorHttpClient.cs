@@ -549,6 +549,8 @@ namespace Xtractor.Network.HttpClient
 
                     _xtractorLogMessage.SuccessLog(SuccessMessage.UpdateEmployee,
                         "Corporate Email: " + employeeDictionary["Corporate Email"]);
+                    _generateConsoleMessage.SuccessOutputMessage(SuccessMessage.UpdateEmployee,
+                        "Corporate Email: " + employeeDictionary["Corporate Email"]);
                 }
                 else if (httpResponseMessage.StatusCode == HttpStatusCode.BadRequest)
                 {
