@@ -28,7 +28,7 @@ namespace Xtractor.Tests
         }
 
         // Runs one job as Program does, with `typed` at the console; returns what it printed.
-        private static string Run(Action<XtractorSync> job, string configuration = "x.config", bool manual = false,
+        internal static string Run(Action<XtractorSync> job, string configuration = "x.config", bool manual = false,
             string typed = "")
         {
             TextWriter previousOut = Console.Out;
@@ -48,7 +48,7 @@ namespace Xtractor.Tests
             return output.ToString();
         }
 
-        private static int Count(string output, string message) => Regex.Matches(output, Regex.Escape(message)).Count;
+        internal static int Count(string output, string message) => Regex.Matches(output, Regex.Escape(message)).Count;
 
         private string Jane => $"jane.{_id}@acme.example";
         private string John => $"john.{_id}@acme.example";

@@ -36,13 +36,13 @@ namespace Xtractor.Sync.SourceModules
             {
                 _ldapQuery =
                     "(&(objectCategory=User)(objectClass=person)(userPrincipalName=*)" +
-                    "(!userAccountControl:1.2.840.113556.1.4.803:=2)(!name=Administrator)(!name=Guest)(!name=DefaultAccount))";
+                    "(!(userAccountControl:1.2.840.113556.1.4.803:=2))(!(name=Administrator))(!(name=Guest))(!(name=DefaultAccount)))";
             }
             else
             {
                 _ldapQuery =
                     "(&(objectCategory=User)(objectClass=person)(userPrincipalName=*)" +
-                    "(!userAccountControl:1.2.840.113556.1.4.803:=2)(!name=Administrator)(!name=Guest)(!name=DefaultAccount)" +
+                    "(!(userAccountControl:1.2.840.113556.1.4.803:=2))(!(name=Administrator))(!(name=Guest))(!(name=DefaultAccount))" +
                     $"(memberOf={EscapeLdapFilterValue(groupMembership)}))";
             }
 
@@ -109,7 +109,7 @@ namespace Xtractor.Sync.SourceModules
             try
             {
                 DirectorySearcher directorySearcher =
-                    new DirectorySearcher(_directoryEntry, _ldapQuery, null);
+                    new DirectorySearcher(_directoryEntry, _ldapQuery);
 
                 int numberOfUsers = (directorySearcher.FindAll().Count > 0) ? directorySearcher.FindAll().Count : 0;
                 _xtractorLogMessage.DebugLog(DebugMessage.FoundUsers, $"Found Users: {numberOfUsers}");
@@ -162,10 +162,10 @@ namespace Xtractor.Sync.SourceModules
                 foreach (SearchResult searchResult in directorySearcher.FindAll())
                 {
                     string userName = searchResult.Properties["name"][0].ToString();
-                    if(searchResult.Properties[mappingAttributes.Name].Count != 0 &&
+                    if(searchResult.Properties[mappingAttributes.Name]?.Count > 0 &&
                         searchResult.GetDirectoryEntry().Properties[mappingAttributes.CorporateEmail].Count != 0 &&
-                        searchResult.Properties[mappingAttributes.PersonalEmail].Count != 0 &&
-                        searchResult.Properties[mappingAttributes.PhoneNumber].Count != 0)
+                        searchResult.Properties[mappingAttributes.PersonalEmail]?.Count > 0 &&
+                        searchResult.Properties[mappingAttributes.PhoneNumber]?.Count > 0)
                     { 
                         string fullName = searchResult.Properties[mappingAttributes.Name][0].ToString().ToLower();
                         string corporateEmail = searchResult.GetDirectoryEntry().
