@@ -1,7 +1,7 @@
+using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using Xtractor.AutoSync;
 using Xunit;
 
 namespace Xtractor.Tests
@@ -49,22 +49,22 @@ namespace Xtractor.Tests
         [Fact]
         public void InstallStartStopUnloadKeepOneEntryAndTheOtherLines()
         {
-            string entry = $"0 */3 * * * cd \"{Directory.GetCurrentDirectory()}\" && mono \"" +
-                           typeof(XtractorAutoSync).Assembly.Location + $"\" update -f \"{Path.GetFullPath("ad.config")}\"";
+            string entry = $"0 */3 * * * cd \"{Folder}\" && mono \"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Xtractor.exe")}\" " +
+                           $"update -f \"{Path.Combine(Folder, "ad.config")}\"";
 
-            new XtractorAutoSync("ad.config").AutoSyncInstaller(true);
+            PlatformFixture.RunXtractor(Folder, "auto-sync -f ad.config install");
             Assert.Equal(new[] { OtherLine, "#" + entry }, CrontabLines());
 
-            new XtractorAutoSync("ad.config").AutoSyncService(true);
+            PlatformFixture.RunXtractor(Folder, "auto-sync -f ad.config start");
             Assert.Equal(new[] { OtherLine, entry }, CrontabLines());
 
-            new XtractorAutoSync("ad.config").AutoSyncService(false);
+            PlatformFixture.RunXtractor(Folder, "auto-sync -f ad.config stop");
             Assert.Equal(new[] { OtherLine, "#" + entry }, CrontabLines());
 
-            new XtractorAutoSync("ad.config").AutoSyncInstaller(true);
+            PlatformFixture.RunXtractor(Folder, "auto-sync -f ad.config install");
             Assert.Equal(new[] { OtherLine, "#" + entry }, CrontabLines());
 
-            new XtractorAutoSync("ad.config").AutoSyncInstaller(false);
+            PlatformFixture.RunXtractor(Folder, "auto-sync -f ad.config unload");
             Assert.Equal(new[] { OtherLine }, CrontabLines());
         }
     }

@@ -52,6 +52,8 @@ namespace Xtractor.Tests
 
             Assert.Throws<InvalidConfiguration>(() => new GetSourceType("broken.config"));
             Assert.Throws<InvalidConfiguration>(() => new ParseConfiguration<CsvSourceAttributes>("broken.config"));
+            Assert.Contains("Invalid Configuration File.", PlatformFixture.RunXtractor(Folder, "update -f broken.config"));
+            Assert.Contains("File Not Found.", PlatformFixture.RunXtractor(Folder, "status -f missing.config"));
         }
     }
 }

@@ -18,17 +18,18 @@ namespace Xtractor.Tests
         public PlatformFixture()
         {
             Directory.CreateDirectory(Folder);
-            InitOutput = RunInTerminal("init -f x.config",
+            InitOutput = RunXtractor(Folder, "init -f x.config",
                 $"{ServerUrl}\r{AccessToken}\r{OrganizationId}\ry\racme\ry\r4\ry\r\r");
         }
 
-        internal string RunInTerminal(string arguments, string answers)
+        // Runs Xtractor.exe in `folder`, in a terminal, with `answers` typed in; returns what it printed.
+        internal static string RunXtractor(string folder, string arguments, string answers = "")
         {
             string xtractor = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Xtractor.exe");
             var startInfo = new ProcessStartInfo("script", $"-qec \"mono '{xtractor}' {arguments}\" /dev/null")
             {
                 UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true,
-                WorkingDirectory = Folder
+                WorkingDirectory = folder
             };
             using (var process = Process.Start(startInfo))
             {
