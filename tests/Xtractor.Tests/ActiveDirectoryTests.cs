@@ -21,12 +21,12 @@ namespace Xtractor.Tests
             Directory.SetCurrentDirectory(_previousFolder);
         }
 
-        private static string ConfigurationFor(string groupDistinguishedName)
+        private static string ConfigurationFor(string groupDistinguishedName, string nameAttribute = "name")
         {
             string configuration = $"ad-{Guid.NewGuid():N}.config";
             File.WriteAllText(configuration, File.ReadAllText("x.config").Split(new[] { "sourceType:" }, 2, StringSplitOptions.None)[0] +
                 "sourceType: ActiveDirectory\nsourceAttributes:\n  sourceSettings:\n    domain: example.com\n" +
-                $"    distinguishedName: '{groupDistinguishedName}'\n  mappingAttributes:\n    Primary:\n      name: name\n" +
+                $"    distinguishedName: '{groupDistinguishedName}'\n  mappingAttributes:\n    Primary:\n      name: {nameAttribute}\n" +
                 "      corporateEmail: userPrincipalName\n      personalEmail: mail\n      phoneNumber: telephoneNumber\n");
             return configuration;
         }
@@ -51,6 +51,17 @@ namespace Xtractor.Tests
             Assert.Contains("frank.ford@example.com", domain);
             Assert.DoesNotContain("carol.cole@example.com", domain);
             Assert.DoesNotContain("administrator@example.com", domain);
+        }
+
+        [Fact]
+        public void AMappedNameOtherThanNameIsReadAndUsersLackingItAreReportedByTheirName()
+        {
+            string staff = "cn=Staff,ou=Groups,dc=example,dc=com";
+
+            Assert.Contains("Full Name: alice archer", Run(sync => sync.UpdateEmployee(), ConfigurationFor(staff, "cn")));
+            string lacking = ConfigurationFor(staff, "displayName");
+            Assert.Contains("User Attributes not Found. | User Name: Alice Archer", Run(sync => sync.UpdateEmployee(), lacking));
+            Assert.Contains("Corporate Email: erin.ennis@example.com", Run(sync => sync.GetStatusEmployee(), lacking));
         }
 
         [Fact]

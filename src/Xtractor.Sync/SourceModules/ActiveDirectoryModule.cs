@@ -117,7 +117,7 @@ namespace Xtractor.Sync.SourceModules
 
                 foreach (SearchResult searchResult in directorySearcher.FindAll())
                 {
-                    string userName =  searchResult.Properties[mappingAttributes.Name][0].ToString();
+                    string userName =  searchResult.Properties["name"][0].ToString();
                     if (searchResult.GetDirectoryEntry().Properties[mappingAttributes.CorporateEmail].Count != 0)
                     {
                         string corporateEmail = searchResult.GetDirectoryEntry().Properties[mappingAttributes.CorporateEmail].Value.ToString()?.ToLower();
@@ -149,7 +149,8 @@ namespace Xtractor.Sync.SourceModules
                     mappingAttributes.Name,
                     mappingAttributes.CorporateEmail,
                     mappingAttributes.PersonalEmail,
-                    mappingAttributes.PhoneNumber
+                    mappingAttributes.PhoneNumber,
+                    "name"
                 };
 
                 DirectorySearcher directorySearcher =
