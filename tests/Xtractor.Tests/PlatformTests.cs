@@ -1,6 +1,11 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Xtractor.Cryptography;
 using Xtractor.Logging;
 using Xtractor.Sync;
@@ -139,6 +144,7 @@ namespace Xtractor.Tests
             Assert.Contains("User Identifier not Found.", Run(sync => sync.DeactivateEmployee(), manual: true, typed: unknown));
             Assert.Contains("User Identifier not Found.", Run(sync => sync.UpdateEmployee(), manual: true,
                 typed: $"nobody.{_id}@acme.example\nNo Body\nno@mail.example\n555-0000\n\n"));
+            Assert.EndsWith($"EmployeeIdNotFound | Corporate Email: nobody.{_id}@acme.example", File.ReadAllLines("xtractor.log").Last());
         }
 
         [Fact]
@@ -148,6 +154,43 @@ namespace Xtractor.Tests
                 .Replace(PlatformFixture.AccessToken, "A" + PlatformFixture.AccessToken.Substring(1)));
 
             Assert.Throws<InvalidAuthorizationAttributes>(() => Run(sync => { }, $"wrong-token-{_id}.config"));
+        }
+
+        [Fact]
+        public void FailuresOtherThanUnauthorizedAreConnectionErrors()
+        {
+            File.WriteAllText($"wrong-path-{_id}.config", File.ReadAllText("x.config")
+                .Replace(PlatformFixture.ServerUrl, PlatformFixture.ServerUrl + "/evtavo"));
+            Assert.Throws<HttpRequestException>(() => Run(sync => { }, $"wrong-path-{_id}.config"));
+
+            // A platform that accepts the access token, then answers every other call with 500.
+            var freePort = new TcpListener(IPAddress.Loopback, 0);
+            freePort.Start();
+            string failingUrl = $"http://127.0.0.1:{((IPEndPoint)freePort.LocalEndpoint).Port}";
+            freePort.Stop();
+            var failingPlatform = new HttpListener();
+            failingPlatform.Prefixes.Add(failingUrl + "/");
+            failingPlatform.Start();
+            Task.Run(() =>
+            {
+                while (true)
+                {
+                    HttpListenerContext context = failingPlatform.GetContext();
+                    context.Response.StatusCode = context.Request.Url.AbsolutePath.EndsWith("verify-access-token") ? 200 : 500;
+                    context.Response.Close();
+                }
+            });
+            try
+            {
+                File.WriteAllText($"failing-{_id}.config", File.ReadAllText("x.config").Replace(PlatformFixture.ServerUrl, failingUrl));
+                Assert.Throws<HttpRequestException>(() => Run(sync => sync.AddEmployee(), $"failing-{_id}.config"));
+                Assert.Throws<HttpRequestException>(() => Run(sync => sync.FetchCsvTemplate($"template-{_id}.csv"), $"failing-{_id}.config"));
+                Assert.False(File.Exists($"template-{_id}.csv"));
+            }
+            finally
+            {
+                failingPlatform.Stop();
+            }
         }
 
         [Fact]

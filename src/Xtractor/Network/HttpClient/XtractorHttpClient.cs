@@ -101,7 +101,7 @@ namespace Xtractor.Network.HttpClient
                 }
             }
 
-            return true;
+            throw new HttpRequestException($"Error occurred while connecting to {_apiBaseUrl}.");
         }
 
 
@@ -271,6 +271,7 @@ namespace Xtractor.Network.HttpClient
                             throw new HttpRequestException("Something went wrong.");
                     }
                 }
+                throw new HttpRequestException($"Error occurred while connecting to {_apiBaseUrl}.");
             }
 
             _xtractorLogMessage.SuccessLog(SuccessMessage.FoundOrganizationDataSet);
@@ -554,8 +555,8 @@ namespace Xtractor.Network.HttpClient
                 }
                 else if (httpResponseMessage.StatusCode == HttpStatusCode.BadRequest)
                 {
-                    _xtractorLogMessage.FailureLog(FailureMessage.EmployeeAlreadyExists,
-                        employeeDictionary["Corporate Email"]);
+                    _xtractorLogMessage.FailureLog(FailureMessage.EmployeeIdNotFound,
+                        "Corporate Email: " + employeeDictionary["Corporate Email"]);
                     _generateConsoleMessage.FailureOutputMessage(FailureMessage.EmployeeIdNotFound,
                         "Corporate Email: " + employeeDictionary["Corporate Email"]);
                 }
@@ -571,6 +572,9 @@ namespace Xtractor.Network.HttpClient
             var httpResponseMessage = _httpClient
                 .GetAsync($"{_apiBaseUrl}/api/v1/organizations/datasets/csv-template")
                 .GetAwaiter().GetResult();
+
+            if (!httpResponseMessage.IsSuccessStatusCode)
+                throw new HttpRequestException($"Error occurred while connecting to {_apiBaseUrl}.");
 
             var readahead = httpResponseMessage.Content.ReadAsStringAsync().Result;
 
