@@ -78,8 +78,8 @@ namespace Xtractor.Network.HttpClient
 
             if (httpResponseMessage.StatusCode == HttpStatusCode.Unauthorized)
             {
-                var readahead = httpResponseMessage.Content.ReadAsStringAsync().Result;
-                var httpFailureResponse = JsonSerializer.Deserialize<HttpFailureResponse>(readahead);
+                var responseContent = httpResponseMessage.Content.ReadAsStringAsync().Result;
+                var httpFailureResponse = JsonSerializer.Deserialize<HttpFailureResponse>(responseContent);
 
                 switch (httpFailureResponse?.UserError)
                 {
@@ -142,8 +142,8 @@ namespace Xtractor.Network.HttpClient
             }
             else if (httpResponseMessage.StatusCode == HttpStatusCode.BadRequest)
             {
-                var readahead = httpResponseMessage.Content.ReadAsStringAsync().Result;
-                var httpFailureResponse = JsonSerializer.Deserialize<HttpFailureResponse>(readahead);
+                var responseContent = httpResponseMessage.Content.ReadAsStringAsync().Result;
+                var httpFailureResponse = JsonSerializer.Deserialize<HttpFailureResponse>(responseContent);
 
                 switch (httpFailureResponse?.UserError)
                 {
@@ -217,8 +217,8 @@ namespace Xtractor.Network.HttpClient
 
             if (httpResponseMessage.StatusCode == HttpStatusCode.BadRequest)
             {
-                var readahead = httpResponseMessage.Content.ReadAsStringAsync().Result;
-                var httpFailureResponse = JsonSerializer.Deserialize<HttpFailureResponse>(readahead);
+                var responseContent = httpResponseMessage.Content.ReadAsStringAsync().Result;
+                var httpFailureResponse = JsonSerializer.Deserialize<HttpFailureResponse>(responseContent);
 
                 switch (httpFailureResponse?.UserError)
                 {
@@ -250,8 +250,8 @@ namespace Xtractor.Network.HttpClient
             {
                 if (httpResponseMessage.StatusCode == HttpStatusCode.Unauthorized)
                 {
-                    var readahead = httpResponseMessage.Content.ReadAsStringAsync().Result;
-                    var httpFailureResponse = JsonSerializer.Deserialize<HttpFailureResponse>(readahead);
+                    var responseContent = httpResponseMessage.Content.ReadAsStringAsync().Result;
+                    var httpFailureResponse = JsonSerializer.Deserialize<HttpFailureResponse>(responseContent);
 
                     switch (httpFailureResponse?.UserError)
                     {
@@ -277,9 +277,9 @@ namespace Xtractor.Network.HttpClient
             _xtractorLogMessage.SuccessLog(SuccessMessage.FoundOrganizationDataSet);
             _generateConsoleMessage.SuccessOutputMessage(SuccessMessage.FoundOrganizationDataSet);
 
-            var readahead_ = httpResponseMessage.Content.ReadAsStringAsync().Result;
+            var datasetsContent = httpResponseMessage.Content.ReadAsStringAsync().Result;
             var httpSuccessResponse =
-                JsonSerializer.Deserialize<HttpSuccessResponse<OrganizationDataset>>(readahead_);
+                JsonSerializer.Deserialize<HttpSuccessResponse<OrganizationDataset>>(datasetsContent);
 
             return httpSuccessResponse?.Data.Datasets;
         }
@@ -312,9 +312,9 @@ namespace Xtractor.Network.HttpClient
                 }
                 else
                 {
-                    var readahead = httpResponseMessage.Content.ReadAsStringAsync().Result;
+                    var responseContent = httpResponseMessage.Content.ReadAsStringAsync().Result;
                     var httpSuccessResponse =
-                        JsonSerializer.Deserialize<HttpSuccessResponse<EmployeeStatusData>>(readahead);
+                        JsonSerializer.Deserialize<HttpSuccessResponse<EmployeeStatusData>>(responseContent);
                     _xtractorLogMessage.SuccessLog(
                         httpSuccessResponse.Data.IsActive
                             ? SuccessMessage.StatusActiveEmployee
@@ -344,8 +344,8 @@ namespace Xtractor.Network.HttpClient
 
                 if (!httpResponseMessage.IsSuccessStatusCode)
                 {
-                    var readahead = httpResponseMessage.Content.ReadAsStringAsync().Result;
-                    var httpFailureResponse = JsonSerializer.Deserialize<HttpFailureResponse>(readahead);
+                    var responseContent = httpResponseMessage.Content.ReadAsStringAsync().Result;
+                    var httpFailureResponse = JsonSerializer.Deserialize<HttpFailureResponse>(responseContent);
 
                     if (httpResponseMessage.StatusCode == HttpStatusCode.BadRequest)
                     {
@@ -405,8 +405,8 @@ namespace Xtractor.Network.HttpClient
                     {
                         if (httpResponseMessage.StatusCode == HttpStatusCode.BadRequest)
                         {
-                            var readahead = httpResponseMessage.Content.ReadAsStringAsync().Result;
-                            var httpFailureResponse = JsonSerializer.Deserialize<HttpFailureResponse>(readahead);
+                            var responseContent = httpResponseMessage.Content.ReadAsStringAsync().Result;
+                            var httpFailureResponse = JsonSerializer.Deserialize<HttpFailureResponse>(responseContent);
 
                             switch (httpFailureResponse?.UserError)
                             {
@@ -540,13 +540,13 @@ namespace Xtractor.Network.HttpClient
                 var httpResponseMessage = _httpClient
                     .SendAsync(httpRequestMessage).GetAwaiter().GetResult();
 
-                var readahead = httpResponseMessage.Content.ReadAsStringAsync().Result;
+                var responseContent = httpResponseMessage.Content.ReadAsStringAsync().Result;
 
                 if (httpResponseMessage.IsSuccessStatusCode)
                 {
                     var httpSuccessResponse =
                         JsonSerializer
-                            .Deserialize<HttpSuccessResponse<OrganizationDataset>>(readahead);
+                            .Deserialize<HttpSuccessResponse<OrganizationDataset>>(responseContent);
 
                     _xtractorLogMessage.SuccessLog(SuccessMessage.UpdateEmployee,
                         "Corporate Email: " + employeeDictionary["Corporate Email"]);
@@ -576,9 +576,9 @@ namespace Xtractor.Network.HttpClient
             if (!httpResponseMessage.IsSuccessStatusCode)
                 throw new HttpRequestException($"Error occurred while connecting to {_apiBaseUrl}.");
 
-            var readahead = httpResponseMessage.Content.ReadAsStringAsync().Result;
+            var responseContent = httpResponseMessage.Content.ReadAsStringAsync().Result;
 
-            File.WriteAllText(csvFileTemplatePath, readahead);
+            File.WriteAllText(csvFileTemplatePath, responseContent);
 
             _xtractorLogMessage.SuccessLog(SuccessMessage.FetchCsvTemplate,
                 "Fetched CSV Template saved at " + csvFileTemplatePath);
