@@ -7,142 +7,142 @@ namespace Xtractor.Utils
     {
         internal void SuccessOutputMessage(SuccessMessage successMessage, string message = null)
         {
-            string errorMessage;
+            string generatedSuccessMessage;
             switch (successMessage)
             {
                 case SuccessMessage.ConfigurationFileCreated:
-                    errorMessage = $"[Success] {DateTime.Now} --> Configuration File created. ";
+                    generatedSuccessMessage = $"[Success] {DateTime.Now} --> Configuration File created. ";
                     break;
                 case SuccessMessage.CreatedPublicKey:
-                    errorMessage = $"[Success] {DateTime.Now} --> Public Key Created.";
+                    generatedSuccessMessage = $"[Success] {DateTime.Now} --> Public Key Created.";
                     break;
                 case SuccessMessage.CreatedPrivateKey:
-                    errorMessage = $"[Success] {DateTime.Now} --> Private Key Created.";
+                    generatedSuccessMessage = $"[Success] {DateTime.Now} --> Private Key Created.";
                     break;
                 case SuccessMessage.PrivateKeyFound:
-                    errorMessage = $"[Success] {DateTime.Now} --> Private Key Found.";
+                    generatedSuccessMessage = $"[Success] {DateTime.Now} --> Private Key Found.";
                     break;
                 case SuccessMessage.ValidatedPrivateKey:
-                    errorMessage = $"[Success] {DateTime.Now} --> Private Key Validated.";
+                    generatedSuccessMessage = $"[Success] {DateTime.Now} --> Private Key Validated.";
                     break;
                 case SuccessMessage.SuccessfulConnection:
-                    errorMessage = $"[Success] {DateTime.Now} --> Successful Connection.";
+                    generatedSuccessMessage = $"[Success] {DateTime.Now} --> Successful Connection.";
                     break;
                 case SuccessMessage.FoundOrganizationDataSet:
-                    errorMessage = $"[Success] {DateTime.Now} --> Organization DataSet Found.";
+                    generatedSuccessMessage = $"[Success] {DateTime.Now} --> Organization DataSet Found.";
                     break;
                 case SuccessMessage.ExtractedUserInformation:
-                    errorMessage = $"[Success] {DateTime.Now} --> Extracted User Information.";
+                    generatedSuccessMessage = $"[Success] {DateTime.Now} --> Extracted User Information.";
                     break;
                 case SuccessMessage.AddEmployee:
-                    errorMessage = $"[Success] {DateTime.Now} --> Added User on the EvtaVo Platform.";
+                    generatedSuccessMessage = $"[Success] {DateTime.Now} --> Added User on the EvtaVo Platform.";
                     break;
                 case SuccessMessage.ActivateEmployee:
-                    errorMessage = $"[Success] {DateTime.Now} --> Activated User on the EvtaVo Platform.";
+                    generatedSuccessMessage = $"[Success] {DateTime.Now} --> Activated User on the EvtaVo Platform.";
                     break;
                 case SuccessMessage.DeactivateEmployee:
-                    errorMessage = $"[Success] {DateTime.Now} --> Deactivated User on the EvtaVo Platform.";
+                    generatedSuccessMessage = $"[Success] {DateTime.Now} --> Deactivated User on the EvtaVo Platform.";
                     break;
                 case SuccessMessage.UpdateEmployee:
-                    errorMessage = $"[Success] {DateTime.Now} --> Updated User on the EvtaVo Platform.";
+                    generatedSuccessMessage = $"[Success] {DateTime.Now} --> Updated User on the EvtaVo Platform.";
                     break;
                 case SuccessMessage.UploadedPublicKey:
-                    errorMessage = $"[Success] {DateTime.Now} --> Uploaded Public Key on the EvtaVo Platform.";
+                    generatedSuccessMessage = $"[Success] {DateTime.Now} --> Uploaded Public Key on the EvtaVo Platform.";
                     break;
                 case SuccessMessage.StatusActiveEmployee:
-                    errorMessage = $"[Success] {DateTime.Now} --> User found Active on the EvtaVo Platform.";
+                    generatedSuccessMessage = $"[Success] {DateTime.Now} --> User found Active on the EvtaVo Platform.";
                     break;
                 case SuccessMessage.StatusInactiveEmployee:
-                    errorMessage = $"[Success] {DateTime.Now} --> User found Inactive on the EvtaVo Platform.";
+                    generatedSuccessMessage = $"[Success] {DateTime.Now} --> User found Inactive on the EvtaVo Platform.";
                     break;
                 case SuccessMessage.ValidatedAuthorizationAttributes:
-                    errorMessage = $"[Success] {DateTime.Now} --> Validated the Authorization Values.";
+                    generatedSuccessMessage = $"[Success] {DateTime.Now} --> Validated the Authorization Values.";
                     break;
                 case SuccessMessage.MailEmployee:
-                    errorMessage = $"[Success] {DateTime.Now} --> Employee Details sent to his Personal Mail.";
+                    generatedSuccessMessage = $"[Success] {DateTime.Now} --> Employee Details sent to his Personal Mail.";
                     break;
                 case SuccessMessage.FileFound:
-                    errorMessage = $"[Success] {DateTime.Now} --> File Found.";
+                    generatedSuccessMessage = $"[Success] {DateTime.Now} --> File Found.";
                     break;
                 case SuccessMessage.FetchCsvTemplate:
-                    errorMessage = $"[Success] {DateTime.Now} --> Fetched CSV Template File.";
+                    generatedSuccessMessage = $"[Success] {DateTime.Now} --> Fetched CSV Template File.";
                     break;
                 default:
-                    errorMessage = $"[Success] {DateTime.Now} --> SuccessFully Completed Operation.";
+                    generatedSuccessMessage = $"[Success] {DateTime.Now} --> SuccessFully Completed Operation.";
                     break;
             }
             Console.ForegroundColor = ConsoleColor.Cyan;
-            Console.WriteLine(message == null ? $"{errorMessage}" : $"{errorMessage} | {message}");
+            Console.WriteLine(message == null ? $"{generatedSuccessMessage}" : $"{generatedSuccessMessage} | {message}");
             Console.ResetColor();
         }
         internal void DebugOutputMessage(DebugMessage debugMessage, string message = null)
         {
-            string errorMessage;
+            string generatedDebugMessage;
             switch (debugMessage)
             {
                 case DebugMessage.FoundingSource:
-                    errorMessage = $"[Debug] {DateTime.Now} --> Founded Source.";
+                    generatedDebugMessage = $"[Debug] {DateTime.Now} --> Founded Source.";
                     break;
                 case DebugMessage.ValidatingActiveDirectoryObject:
-                    errorMessage = $"[Debug] {DateTime.Now} --> Validating Active Directory Object.";
+                    generatedDebugMessage = $"[Debug] {DateTime.Now} --> Validating Active Directory Object.";
                     break;
                 case DebugMessage.GettingOrganizationDataSets:
-                    errorMessage = $"[Debug] {DateTime.Now} --> Getting Organization DataSet.";
+                    generatedDebugMessage = $"[Debug] {DateTime.Now} --> Getting Organization DataSet.";
                     break;
                 case DebugMessage.GettingCorporateEmails:
-                    errorMessage = $"[Debug] {DateTime.Now} --> Getting Corporate Emails.";
+                    generatedDebugMessage = $"[Debug] {DateTime.Now} --> Getting Corporate Emails.";
                     break;
                 case DebugMessage.GettingEmployeeData:
-                    errorMessage = $"[Debug] {DateTime.Now} --> Getting Employee Data.";
+                    generatedDebugMessage = $"[Debug] {DateTime.Now} --> Getting Employee Data.";
                     break;
                 case DebugMessage.GeneratingOrganizationKeyPair:
-                    errorMessage = $"[Debug] {DateTime.Now} --> Generating Organization Public/Private Keys";
+                    generatedDebugMessage = $"[Debug] {DateTime.Now} --> Generating Organization Public/Private Keys";
                     break;
                 case DebugMessage.ParsingPublicKey:
-                    errorMessage = $"[Debug] {DateTime.Now} --> Validating Public Key.";
+                    generatedDebugMessage = $"[Debug] {DateTime.Now} --> Validating Public Key.";
                     break;
                 case DebugMessage.UploadingPublicKey:
-                    errorMessage = $"[Debug] {DateTime.Now} --> Uploading Public Key.";
+                    generatedDebugMessage = $"[Debug] {DateTime.Now} --> Uploading Public Key.";
                     break;
                 case DebugMessage.ParsingPrivateKey:
-                    errorMessage = $"[Debug] {DateTime.Now} --> Validating Private Key.";
+                    generatedDebugMessage = $"[Debug] {DateTime.Now} --> Validating Private Key.";
                     break;
                 case DebugMessage.AddingEmployees:
-                    errorMessage = $"[Debug] {DateTime.Now} --> Adding User to the EvtaVo Platform.";
+                    generatedDebugMessage = $"[Debug] {DateTime.Now} --> Adding User to the EvtaVo Platform.";
                     break;
                 case DebugMessage.GettingEmployeeStatus:
-                    errorMessage = $"[Debug] {DateTime.Now} --> Getting User Status from the EvtaVo Platform.";
+                    generatedDebugMessage = $"[Debug] {DateTime.Now} --> Getting User Status from the EvtaVo Platform.";
                     break;
                 case DebugMessage.ActivatingEmployees:
-                    errorMessage = $"[Debug] {DateTime.Now} --> Activating User on the EvtaVo Platform.";
+                    generatedDebugMessage = $"[Debug] {DateTime.Now} --> Activating User on the EvtaVo Platform.";
                     break;
                 case DebugMessage.DeactivatingEmployees:
-                    errorMessage = $"[Debug] {DateTime.Now} --> Deactivating User on the EvtaVo Platform.";
+                    generatedDebugMessage = $"[Debug] {DateTime.Now} --> Deactivating User on the EvtaVo Platform.";
                     break;
                 case DebugMessage.UpdatingEmployees:
-                    errorMessage = $"[Debug] {DateTime.Now} --> Updating Employee on the EvtaVo Platform.";
+                    generatedDebugMessage = $"[Debug] {DateTime.Now} --> Updating Employee on the EvtaVo Platform.";
                     break;
                 case DebugMessage.InitializingConfiguration:
-                    errorMessage = $"[Debug] {DateTime.Now} --> Initializing Configuration File.";
+                    generatedDebugMessage = $"[Debug] {DateTime.Now} --> Initializing Configuration File.";
                     break;
                 case DebugMessage.GettingCorporateEmailList:
-                     errorMessage = $"[Debug] {DateTime.Now} --> Getting Corporate Email of the Users.";
+                     generatedDebugMessage = $"[Debug] {DateTime.Now} --> Getting Corporate Email of the Users.";
                     break;
                 case DebugMessage.FoundUsers:
-                    errorMessage = $"[Debug] {DateTime.Now} --> Users Found.";
+                    generatedDebugMessage = $"[Debug] {DateTime.Now} --> Users Found.";
                     break;
                 case DebugMessage.ShowEmployeeInfo:
-                    errorMessage = $"[Debug] {DateTime.Now} --> User Information.";
+                    generatedDebugMessage = $"[Debug] {DateTime.Now} --> User Information.";
                     break;
                 case DebugMessage.ValidatingAuthorizationAttributes:
-                    errorMessage = $"[Debug] {DateTime.Now} --> Validating Authorization Attributes.";
+                    generatedDebugMessage = $"[Debug] {DateTime.Now} --> Validating Authorization Attributes.";
                     break;
                 default:
-                    errorMessage = null;
+                    generatedDebugMessage = null;
                     break;
             }
             Console.ForegroundColor = ConsoleColor.Yellow;
-            Console.WriteLine(message == null ? $"{errorMessage}" : $"{errorMessage} | {message}");
+            Console.WriteLine(message == null ? $"{generatedDebugMessage}" : $"{generatedDebugMessage} | {message}");
             Console.ResetColor();
         }
         internal void ErrorOutputMessage(ErrorMessage errorMessage, string message = null)
@@ -210,33 +210,33 @@ namespace Xtractor.Utils
         }
         internal void FailureOutputMessage(FailureMessage failureMessage, string message = null)
         {
-            string errorMessage;
+            string generatedFailureMessage;
             switch (failureMessage)
             {
                 case FailureMessage.EmployeeIdNotFound:
-                    errorMessage = $"[Failure] {DateTime.Now} --> User Identifier not Found.";
+                    generatedFailureMessage = $"[Failure] {DateTime.Now} --> User Identifier not Found.";
                     break;
                 case FailureMessage.EmployeeAlreadyExists:
-                    errorMessage = $"[Failure] {DateTime.Now} --> User already Exists.";
+                    generatedFailureMessage = $"[Failure] {DateTime.Now} --> User already Exists.";
                     break;
                 case FailureMessage.EmployeeAttributesNotFound:
-                    errorMessage = $"[Failure] {DateTime.Now} --> User Attributes not Found.";
+                    generatedFailureMessage = $"[Failure] {DateTime.Now} --> User Attributes not Found.";
                     break;
                 case FailureMessage.EmployeeAlreadyActivated:
-                    errorMessage = $"[Failure] {DateTime.Now} --> User already found Activated.";
+                    generatedFailureMessage = $"[Failure] {DateTime.Now} --> User already found Activated.";
                     break;
                 case FailureMessage.EmployeeFoundDeactivated:
-                    errorMessage = $"[Failure] {DateTime.Now} --> User found Deactivated.";
+                    generatedFailureMessage = $"[Failure] {DateTime.Now} --> User found Deactivated.";
                     break;
                 case FailureMessage.InvalidEmployeeSignature:
-                    errorMessage = $"[Failure] {DateTime.Now} --> Invalid Employee Signature.";
+                    generatedFailureMessage = $"[Failure] {DateTime.Now} --> Invalid Employee Signature.";
                     break;
                 default:
-                    errorMessage = $"[Failure] {DateTime.Now} --> Failure Occurred.";
+                    generatedFailureMessage = $"[Failure] {DateTime.Now} --> Failure Occurred.";
                     break;
             }
             Console.ForegroundColor = ConsoleColor.DarkRed;
-            Console.WriteLine(message == null ? $"{errorMessage}" : $"{errorMessage} | {message}");
+            Console.WriteLine(message == null ? $"{generatedFailureMessage}" : $"{generatedFailureMessage} | {message}");
             Console.ResetColor();
         }
     }
