@@ -55,8 +55,7 @@ ____  ___ __                        __
                         Console.WriteLine(consoleString);
                         Console.ResetColor();
 
-                        Configuration.InitializeConfiguration initializeConfiguration =
-                            new InitializeConfiguration(fileOption.Value());
+                        new InitializeConfiguration(fileOption.Value());
                         return 0;
                     }
                 );
@@ -202,7 +201,7 @@ ____  ___ __                        __
                     loadAutoSyncCommand.OnExecute(() =>
                     {
                         string configFilePath = fileOption.Value() ?? "xtractor.config";
-                        Xtractor.AutoSync.XtractorAutoSync xtractorAutoSync = new XtractorAutoSync(configFilePath);
+                        XtractorAutoSync xtractorAutoSync = new XtractorAutoSync(configFilePath);
                         xtractorAutoSync.AutoSyncInstaller(true);
                     });
                 });
@@ -215,7 +214,7 @@ ____  ___ __                        __
                     unloadAutoSyncCommand.OnExecute(() =>
                     {
                         string configFilePath = fileOption.Value() ?? "xtractor.config";
-                        Xtractor.AutoSync.XtractorAutoSync xtractorAutoSync = new XtractorAutoSync(configFilePath);
+                        XtractorAutoSync xtractorAutoSync = new XtractorAutoSync(configFilePath);
                         xtractorAutoSync.AutoSyncInstaller(false);
                     });
                 });
@@ -227,7 +226,7 @@ ____  ___ __                        __
                     startAutoSyncCommand.OnExecute(() =>
                     {
                         string configFilePath = fileOption.Value() ?? "xtractor.config";
-                        Xtractor.AutoSync.XtractorAutoSync xtractorAutoSync = new XtractorAutoSync(configFilePath);
+                        XtractorAutoSync xtractorAutoSync = new XtractorAutoSync(configFilePath);
                         xtractorAutoSync.AutoSyncService(true);
                     });
                 });
@@ -239,7 +238,7 @@ ____  ___ __                        __
                     stopAutoSyncCommand.OnExecute(() =>
                     {
                         string configFilePath = fileOption.Value() ?? "xtractor.config";
-                        Xtractor.AutoSync.XtractorAutoSync xtractorAutoSync = new XtractorAutoSync(configFilePath);
+                        XtractorAutoSync xtractorAutoSync = new XtractorAutoSync(configFilePath);
                         xtractorAutoSync.AutoSyncService(false);
                     });
                 });
@@ -312,10 +311,10 @@ ____  ___ __                        __
                 _xtractorLogMessage.ErrorLog(ErrorMessage.InvalidPrivateKey, ip.Message);
                 _generateConsoleMessage.ErrorOutputMessage(ErrorMessage.InvalidPrivateKey, ip.Message);
             }
-            catch (InvalidAuthorizationAttributes ip)
+            catch (InvalidAuthorizationAttributes ia)
             {
-                _xtractorLogMessage.ErrorLog(ErrorMessage.InvalidAuthorizationAttributes, ip.Message);
-                _generateConsoleMessage.ErrorOutputMessage(ErrorMessage.InvalidAuthorizationAttributes, ip.Message);
+                _xtractorLogMessage.ErrorLog(ErrorMessage.InvalidAuthorizationAttributes, ia.Message);
+                _generateConsoleMessage.ErrorOutputMessage(ErrorMessage.InvalidAuthorizationAttributes, ia.Message);
             }
             catch (ExpiredAccessToken ea)
             {
